@@ -32,7 +32,7 @@ public class AudioManager : MonoBehaviour
         }
     }
 
-    public void PlayMusic(int musicIndex, bool loop)
+    public void PlayMusic(int musicIndex, bool loop = true)
     {
         if (!GlobalVars.Instance.soundsOn)
         {

@@ -56,7 +56,7 @@ public class LoadScreenController : MonoBehaviour
         {
             CheckVersion();
         }
-        else if (GlobalVars.Instance.IsLoading == GlobalVars.LoadingState.Init)
+        else if (GlobalVars.Instance.IsLoading == GlobalVars.LoadingState.AppStart)
         {
             // GetAdminData switches the state to LoadingAdmin straight away, so this request
             // starts only once.

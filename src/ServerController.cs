@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using SimpleJSON;
-using BraneDex.IAP;
 using UnityEngine.Networking;
 
 /// <summary>
