@@ -60,6 +60,7 @@ public class GoogleIAPController : CarrierStore, IStoreListener
         //Change product type to consumable
         builder.AddProduct(GlobalVars.Instance.LivesSku, ProductType.Consumable);
         builder.AddProduct(GlobalVars.Instance.RegularPriceSku, ProductType.Consumable);
+        builder.AddProduct(GlobalVars.Instance.TriesSku, ProductType.Consumable);
 
         UnityPurchasing.Initialize(this, builder);
         if (InitCallback != null)

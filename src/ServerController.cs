@@ -319,10 +319,11 @@ public class ServerController : MonoBehaviour {
         GlobalVars.Instance.NotificationsDay3 = jsonNode["NotificationsDay3"].AsInt;
 
 
-        // SKUs go in this order: UnlockSku first, then RegularPriceSku.
+        // SKUs go in this order: UnlockSku first, then RegularPriceSku, then the tries sku.
         GlobalVars.Instance.GoogleSkus = new List<string>();
         GlobalVars.Instance.GoogleSkus.Add(GlobalVars.Instance.LivesSku);
         GlobalVars.Instance.GoogleSkus.Add(GlobalVars.Instance.RegularPriceSku);
+        GlobalVars.Instance.GoogleSkus.Add(GlobalVars.Instance.TriesSku);
 
 
         // The lists are rebuilt on every parse, so a second parse replaces their contents rather
