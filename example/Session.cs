@@ -94,7 +94,8 @@ public class Session
                 Thread.Sleep(1);
             }
         }
-        var now = Engine.Objects.ToDictionary(o => o, o => (o.activeSelf, o.GetComponent<Text>()?.text));
+        // Objects named in brackets are the libraries' own, not the game's.
+        var now = Engine.Objects.Where(o => !o.name.StartsWith("[")).ToDictionary(o => o, o => (o.activeSelf, o.GetComponent<Text>()?.text));
         var shown = new List<string>();
         var hidden = new List<string>();
         var report = new StringBuilder();

@@ -85,6 +85,22 @@ public class StartTests : GameTest
     }
 
     [Fact]
+    public void MissingGameDataKeysReadAsZero()
+    {
+        using (var server = Server(data: Data.Replace(@"""PlaysPerAd"": ""2"",", "").Replace(@"""googleAnalyticsDebug"": ""off"",", "")))
+        {
+            Start(server.Url);
+        }
+
+        Assert.Equal(0, Vars.PlaysPerAd);
+        Assert.Equal(0, Vars.ExtremeSaleOn);
+        Assert.Null(Vars.GADEBUG);
+        Assert.Equal(4, Vars.LivesPerAd);
+        Assert.Equal("served", Vars.CodeList.Single().code);
+        Assert.Equal(9, Vars.CodeList.Single().tries);
+    }
+
+    [Fact]
     public void NewerVersionOpensUpdateScreenAndItsStorePage()
     {
         using (var server = Server(version: "1110013"))
@@ -132,7 +148,7 @@ public class StartTests : GameTest
     public void SecondStartLoadsTheSavedPlayer()
     {
         Start();
-        Run("OnClickPlay", "OnSoundClicked");
+        Run("OnSoundClicked", "OnClickPlay");
         string player = Vars.UserGUID;
 
         Start();
@@ -142,5 +158,6 @@ public class StartTests : GameTest
         Assert.Equal(2, Vars.TotalLaunches);
         Assert.Equal(1, Vars.TotalPlays);
         Assert.Equal("TRIES\n9", Menu.TriesText.text);
+        Assert.True(Menu.SoundX.activeSelf);
     }
 }

@@ -1,6 +1,8 @@
 // Stand-in for the EasyMobile plug-in's interstitial ads (an ad service, not rebuilt): an ad is
-// ready until ads are removed, and showing one ends at once by raising InterstitialAdCompleted.
+// ready until ads are removed; a shown ad closes in the next frame by raising InterstitialAdCompleted,
+// from a hidden object kept across scenes as the plug-in's own.
 using System;
+using UnityEngine;
 
 namespace EasyMobile
 {
@@ -20,7 +22,9 @@ namespace EasyMobile
 
         /// <summary>How many interstitials were shown.</summary>
         public static int shown;
+        private static int playing;
         private static bool adsRemoved;
+        private static GameObject player;
 
         public static bool IsInterstitialAdReady()
         {
@@ -30,13 +34,35 @@ namespace EasyMobile
         public static void ShowInterstitialAd()
         {
             if (adsRemoved) return;
+            if (player == null)
+            {
+                player = new GameObject("[Advertising]");
+                UnityEngine.Object.DontDestroyOnLoad(player);
+                player.AddComponent<AdPlayer>();
+            }
             shown++;
-            InterstitialAdCompleted?.Invoke(InterstitialAdNetwork.None, AdLocation.Default);
+            playing++;
         }
 
         public static void RemoveAds()
         {
             adsRemoved = true;
+        }
+
+        internal static void CloseAds()
+        {
+            for (; playing > 0; playing--)
+            {
+                InterstitialAdCompleted?.Invoke(InterstitialAdNetwork.None, AdLocation.Default);
+            }
+        }
+    }
+
+    public class AdPlayer : MonoBehaviour
+    {
+        private void Update()
+        {
+            Advertising.CloseAds();
         }
     }
 }
