@@ -408,9 +408,10 @@ public class GlobalVars : MonoBehaviour
 		int m = musicOn == true ? 1:0;
 		PlayerPrefs.SetInt("soundsOn", s);
 		PlayerPrefs.SetInt("musicOn", m);
-		// extremeUnlocked, LastDay and FreeLivesClaimed are not written here; LoadData reads them
-		// from keys set elsewhere.
+		// LastDay and FreeLivesClaimed are not written here; LoadData reads them from keys set
+		// elsewhere.
 		PlayerPrefs.SetInt("gameUnlocked", gameUnlocked);
+		PlayerPrefs.SetInt("extremeUnlocked", extremeUnlocked);
 		PlayerPrefs.SetInt("adsUnlocked", adsUnlocked);
 		PlayerPrefs.SetString("userguid", UserGUID);
 		PlayerPrefs.SetInt("TotalPlays", TotalPlays);

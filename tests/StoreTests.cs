@@ -39,6 +39,10 @@ public class StoreTests : GameTest
         Run("OnClickPlay");
         Assert.Equal(0, Vars.Lives);
         Assert.True(AudioManager.Instance.IsMusicPlaying(0));
+
+        Start();
+        Assert.Equal(1, Vars.extremeUnlocked);
+        Assert.True(Menu.ExtremeButton.gameObject.activeSelf);
     }
 
     [Fact]
