@@ -66,9 +66,8 @@ public class CodeEntry : MonoBehaviour {
       bool codeFound = false;
       bool codeUsed = false;
       int triesToAdd = 0;
-      // The redeemed flag is keyed by the code exactly as typed, while matching below uses its
-      // lower-case form.
-      int codeComplete = PlayerPrefs.GetInt(myCode, 0);
+      // The redeemed flag is keyed by the code's lower-case form, as matching below uses it.
+      int codeComplete = PlayerPrefs.GetInt(myCode.ToLower(), 0);
       if (codeComplete == 0) {
         for (int i=0; i<GlobalVars.Instance.CodeList.Count; i++) {
           // If several entries match, the last one's tries are the ones granted.
@@ -85,7 +84,7 @@ public class CodeEntry : MonoBehaviour {
         GlobalVars.Instance.Lives += triesToAdd;
         TriesText.text = "TRIES\n" + GlobalVars.Instance.Lives;
         // Marks the code redeemed before saving, so the tries and the flag are written together.
-        PlayerPrefs.SetInt(myCode, 1);
+        PlayerPrefs.SetInt(myCode.ToLower(), 1);
         GlobalVars.Instance.SaveData();
         StatusText.text = "Congratulations!\n\nYou have earned\n" + triesToAdd + "\ntries!";
         GoogleAnalyticsController.reportCodeEntrySuccessEvent(myCode);

@@ -276,7 +276,7 @@ public class MenuTests : GameTest
         Assert.Equal("TRIES\n15", Menu.TriesText.text);
 
         Start();
-        Run("OnClickCodeEntry", "type branedex", "OKPressed");
+        Run("OnClickCodeEntry", "type Branedex", "OKPressed");
         Assert.Equal("Code has already been redeemed.\n\nPlease try another code.", Session.Find<CodeEntry>().StatusText.text);
         Assert.Equal(15, Vars.Lives);
     }
