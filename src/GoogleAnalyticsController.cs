@@ -296,12 +296,9 @@ public class GoogleAnalyticsController: MonoBehaviour
 		return "Best Score: " + Util.GetBestScore();
 	}
 
-	/// <summary>
-	/// Reads the same best score as BestScoreInfo.
-	/// </summary>
 	public static string BestExtremeScoreInfo()
 	{
-		return "Best Extreme Score: " + Util.GetBestScore();
+		return "Best Extreme Score: " + Util.GetExtremeBestScore();
 	}
 	#endregion
 

@@ -130,6 +130,7 @@ public class MenuTests : GameTest
         EndGame(20, 20, "ExtremeBestScore");
         Assert.Equal("Best: 20", Menu.BestText.text);
         Assert.True(Menu.NewScoreText.activeSelf);
+        Assert.Equal("Best Extreme Score: 20", Session.Find<GoogleAnalyticsV4>().events.Last(e => e.GetEventCategory() == "Game Over Extreme").GetEventLabel());
 
         Vars.AdCounter = Vars.PlaysPerAd;
         Vars.adsUnlocked = 1;
