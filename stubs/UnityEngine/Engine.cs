@@ -182,7 +182,7 @@ namespace UnityEngine
         public static Dictionary<string, Action> scenes = new Dictionary<string, Action>();
 
         /// <summary>Simulated seconds per frame.</summary>
-        public static float frameStep = 1f / 60f;
+        private const float FrameStep = 1f / 60f;
 
         public static IEnumerable<GameObject> Objects { get { return objects; } }
 
@@ -225,14 +225,14 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// One frame: the clock moves on by frameStep, then Start of each new component, Update of
+        /// One frame: the clock moves on by FrameStep, then Start of each new component, Update of
         /// every active one, the coroutines that may resume, and a scene load asked for this frame.
         /// </summary>
         public static void Frame()
         {
             Time.frameCount++;
-            Time.deltaTime = frameStep;
-            Time.time += frameStep;
+            Time.deltaTime = FrameStep;
+            Time.time += FrameStep;
             var live = objects.Where(o => o.activeSelf).SelectMany(o => o.components.OfType<Behaviour>()).ToList();
             foreach (var behaviour in live)
             {

@@ -180,7 +180,7 @@ namespace UnityEngine
 
     public enum RuntimePlatform
     {
-        OSXPlayer, WindowsPlayer, IPhonePlayer, Android, LinuxPlayer
+        OSXPlayer, IPhonePlayer, LinuxPlayer
     }
 
     public static class Application
