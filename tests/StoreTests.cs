@@ -98,6 +98,25 @@ public class StoreTests : GameTest
     }
 
     [Fact]
+    public void RestoringPurchasesAsksTheStoreOnApplePlatformsOnly()
+    {
+        Start();
+        var log = new System.IO.StringWriter();
+        var listener = new System.Diagnostics.TextWriterTraceListener(log);
+        System.Diagnostics.Trace.Listeners.Add(listener);
+        var iap = new GoogleIAPController();
+
+        iap.RestorePurchases();
+        Application.platform = RuntimePlatform.IPhonePlayer;
+        iap.RestorePurchases();
+
+        System.Diagnostics.Trace.Listeners.Remove(listener);
+        listener.Flush();
+        Assert.Contains("RestorePurchases FAIL. Not supported on this platform. Current = LinuxPlayer", log.ToString());
+        Assert.Contains("RestorePurchases continuing: True.", log.ToString());
+    }
+
+    [Fact]
     public void BypassInitializesWithoutTheStore()
     {
         Engine.Boot();

@@ -100,8 +100,8 @@ namespace UnityEngine.Purchasing
         }
     }
 
-    /// <summary>The store and its extensions; this platform has none of the extensions.</summary>
-    public class StandInStore : IStoreController, IExtensionProvider
+    /// <summary>The store and its extensions.</summary>
+    public class StandInStore : IStoreController, IExtensionProvider, IAppleExtensions
     {
         private static bool answerPaid;
         private readonly IStoreListener listener;
@@ -134,7 +134,13 @@ namespace UnityEngine.Purchasing
 
         public T GetExtension<T>() where T : IStoreExtension
         {
-            return default(T);
+            return (T)(object)this;
+        }
+
+        /// <summary>Nothing was ever paid, so there is nothing to restore; the restore succeeds.</summary>
+        public void RestoreTransactions(Action<bool> callback)
+        {
+            callback(true);
         }
     }
 }
