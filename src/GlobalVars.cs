@@ -402,6 +402,7 @@ public class GlobalVars : MonoBehaviour
         }
         Debug.Log("Saving Data: " + Lives);
         PlayerPrefs.SetInt("lives", Lives);
+		PlayerPrefs.SetInt("snowflakes", TotalCoins);
 		PlayerPrefs.SetInt("LivesVersion", LivesVersion);
 		
 		int s = soundsOn == true ? 1:0;

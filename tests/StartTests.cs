@@ -148,10 +148,13 @@ public class StartTests : GameTest
     public void SecondStartLoadsTheSavedPlayer()
     {
         Start();
+        Vars.TotalCoins = 40;
         Run("OnSoundClicked", "OnClickPlay");
         string player = Vars.UserGUID;
 
         Start();
+
+        Assert.Equal(40, Vars.TotalCoins);
 
         Assert.Equal(9, Vars.Lives);
         Assert.Equal(player, Vars.UserGUID);
