@@ -122,7 +122,7 @@ public class GoogleAnalyticsController: MonoBehaviour
 		if(GoogleTransactions.Count > 0)
 		{
 			GoogleReport report = GoogleTransactions.Dequeue();
-			var builder = new TransactionHitBuilder().SetTransactionID(report.Category).SetAffiliation(report.Action).SetRevenue(Convert.ToDouble(report.Label)).SetTax(0f).SetShipping(0f)
+			var builder = new TransactionHitBuilder().SetTransactionID(report.Category).SetAffiliation(report.Action).SetRevenue(Convert.ToDouble(report.Label, System.Globalization.CultureInfo.InvariantCulture)).SetTax(0f).SetShipping(0f)
 								.SetCurrencyCode("USD").SetCustomDimension(1, GetGUIDOrDebug()).SetCustomDimension(2, DateTime.UtcNow.Subtract(new DateTime(1970, 1, 1)).TotalMilliseconds.ToString());
 			if(GlobalVars.Instance.FIRETV)
 			{

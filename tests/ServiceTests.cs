@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using com.adjust.sdk;
 using TalroDor.ShapeSwipe;
@@ -24,7 +25,10 @@ public class ServiceTests : GameTest
         GoogleAnalyticsController.reportEvent("Second", "a", "b");
         GoogleAnalyticsController.reportScreen("Screen");
         GoogleAnalyticsController.reportTransaction("order", "store", "$2.99");
+        // A device whose locale writes decimals with a comma.
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
         Engine.Frame();
+        CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
 
         Assert.Equal(events + 1, analytics.events.Count);
         Assert.Equal("First", analytics.events.Last().GetEventCategory());
