@@ -372,6 +372,8 @@ public class MenuTests : GameTest
         Assert.Equal("Last\n 3", Menu.textLast.text);
         Assert.Equal("TRIES\n10", Menu.TriesText.text);
 
+        // The run's score is reset as the menu starts sliding out, while the score drops in.
+        Menu.OnUIAnimOutStart.AddListener(() => UIController.SetScore(0));
         Run("OnClickPlay");
         Assert.Equal(0, score.transform.localPosition.y);
         UIController.DOAnimOutScore();

@@ -23,7 +23,7 @@ namespace DG.Tweening
 
     public class Tweener
     {
-        internal readonly object target;
+        internal object target;
         private readonly float duration;
         private readonly Func<Action<float>> startup;
         private Action<float> apply;
@@ -45,6 +45,13 @@ namespace DG.Tweening
         public Tweener SetDelay(float delay)
         {
             this.delay = delay;
+            return this;
+        }
+
+        /// <summary>The target that DOKill finds this tween by, in place of the object it moves.</summary>
+        public Tweener SetTarget(object target)
+        {
+            this.target = target;
             return this;
         }
 

@@ -593,13 +593,13 @@ namespace TalroDor.UI
 
         /// <summary>
         /// Acts only for unlocked players; for locked players the banner and help image are left as
-        /// they are.
+        /// they are. After a server error the banner stays hidden, as OnEnable left it.
         /// </summary>
         public void ShowMainBanner()
         {
             if (GlobalVars.Instance.gameUnlocked == 1)
             {
-                MainBannerButton.SetActive(true);
+                MainBannerButton.SetActive(!GlobalVars.Instance.ServerError);
                 HelpImage.SetActive(false);
                 return;
             }
@@ -1007,10 +1007,12 @@ namespace TalroDor.UI
             var rbg = scoreIngamebg.GetComponent<RectTransform>();
 
             r.DOLocalMoveY(Screen.height * 2, .5f, false)
-                .SetDelay(.5f);
+                .SetDelay(.5f)
+                .SetTarget(scoreIngame);
 
             rbg.DOLocalMoveY(Screen.height * 2, .5f, false)
-                .SetDelay(.5f);
+                .SetDelay(.5f)
+                .SetTarget(scoreIngamebg);
         }
 
         public void DOAnimOUT()
@@ -1160,10 +1162,12 @@ namespace TalroDor.UI
             var rbg = scoreIngamebg.GetComponent<RectTransform>();
 
             r.DOLocalMoveY(0, .5f, false)
-                .SetDelay(.5f);
+                .SetDelay(.5f)
+                .SetTarget(scoreIngame);
 
             rbg.DOLocalMoveY(0, .5f, false)
-                .SetDelay(.5f);
+                .SetDelay(.5f)
+                .SetTarget(scoreIngamebg);
         }
 
         public static void SetScore(int score)
@@ -1173,11 +1177,12 @@ namespace TalroDor.UI
             t.text = "" + score;
 
             // Earlier pulses are killed and the scale reset so rapid score changes never leave the
-            // label stuck enlarged.
+            // label or its background stuck enlarged.
             t.rectTransform.DOKill(false);
             imgBgt.rectTransform.DOKill(false);
 
             t.transform.localScale = Vector3.one;
+            imgBgt.transform.localScale = Vector3.one;
 
             // A zero score is shown without the pulse, so resetting the counter at the start of a
             // run stays still.
