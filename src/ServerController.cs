@@ -212,6 +212,7 @@ public class ServerController : MonoBehaviour {
 
 
         }
+        www.Dispose();
     }
 
 
@@ -248,6 +249,7 @@ public class ServerController : MonoBehaviour {
                 GlobalVars.Instance.ServerError = true;
             }
         }
+        www.Dispose();
 
 
     }

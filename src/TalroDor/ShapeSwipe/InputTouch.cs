@@ -35,8 +35,8 @@ namespace TalroDor.ShapeSwipe
 				int fingerCount = Input.touchCount;
 
 				if (fingerCount > 0) {
-					// Only the first finger is tracked. Cancelled, moved and stationary phases
-					// raise nothing, so a cancelled touch never sends a release.
+					// Only the first finger is tracked. Moved and stationary phases raise nothing;
+					// a cancelled touch sends a release as an ended one does.
 					Touch touch = Input.GetTouch (0);
 
 					switch (touch.phase) {
@@ -48,6 +48,7 @@ namespace TalroDor.ShapeSwipe
 							break;
 
 						case TouchPhase.Ended:
+						case TouchPhase.Canceled:
 
 							if (OnTouchedUp != null) {
 								OnTouchedUp ();
