@@ -7,7 +7,6 @@ using System.Threading;
 using DG.Tweening;
 using TalroDor.ShapeSwipe;
 using TalroDor.UI;
-using TalroDor.XXXXXXXXXX;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;

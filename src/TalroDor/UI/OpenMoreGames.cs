@@ -1,6 +1,6 @@
 using UnityEngine;
 
-namespace TalroDor.XXXXXXXXXX
+namespace TalroDor.UI
 {
     public class OpenMoreGames : MonoBehaviour
     {
