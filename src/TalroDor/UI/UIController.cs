@@ -133,7 +133,7 @@ namespace TalroDor.UI
                 {
                     TriesText.text = "TRIES\n" + GlobalVars.Instance.Lives;
                 }
-                Screens[7].SetActive(true);
+                Screens[(int)ScreenType.FreeLives].SetActive(true);
                 ButtonSelect(FreeLivesCloseButton);
                 GoogleAnalyticsController.reportFreeLivesScreen();
             }
@@ -199,13 +199,13 @@ namespace TalroDor.UI
             }
             else if (GlobalVars.Instance.SaleOn == 1)
             {
-                Screens[6].SetActive(true);
+                Screens[(int)ScreenType.Promo].SetActive(true);
                 ButtonSelect(PromoBuyButton);
                 GoogleAnalyticsController.reportPromoScreen();
             }
             else
             {
-                Screens[4].SetActive(true);
+                Screens[(int)ScreenType.Unlock].SetActive(true);
                 ButtonSelect(BuyButton);
 
                 // The label is chosen when the screen opens, so it reflects whether an ad was
@@ -244,13 +244,13 @@ namespace TalroDor.UI
             }
             else if (GlobalVars.Instance.ExtremeSaleOn == 1)
             {
-                Screens[10].SetActive(true);
+                Screens[(int)ScreenType.ExtremePromoUnlock].SetActive(true);
                 ButtonSelect(ExtremePromoBuyButton);
                 GoogleAnalyticsController.reportExtremeUnlockScreen();
             }
             else
             {
-                Screens[9].SetActive(true);
+                Screens[(int)ScreenType.ExtremeUnlock].SetActive(true);
                 ButtonSelect(ExtremeBuyButton);
                 GoogleAnalyticsController.reportExtremeUnlockScreen();
             }
@@ -297,7 +297,7 @@ namespace TalroDor.UI
             {
                 NewScoreText.SetActive(false);
             }
-            Screens[3].SetActive(true);
+            Screens[(int)ScreenType.Results].SetActive(true);
             ButtonSelect(ResultsPlayButton);
             // Hands this scene's banner images to BannerController before rotating, so the
             // rotation targets the images now on screen.
@@ -347,7 +347,7 @@ namespace TalroDor.UI
         }
         public void OnClickHelp()
         {
-            Screens[0].SetActive(true);
+            Screens[(int)ScreenType.HelpScreen].SetActive(true);
             ButtonSelect(HelpCloseButton);
             HideMainBanner();
             GoogleAnalyticsController.reportHelpScreen();
@@ -356,7 +356,7 @@ namespace TalroDor.UI
 
         public void OnClickHelpClose()
         {
-            Screens[0].SetActive(false);
+            Screens[(int)ScreenType.HelpScreen].SetActive(false);
             ButtonSelect(StartButton);
             ShowMainBanner();
             GoogleAnalyticsController.reportMainMenuScreen();
@@ -364,7 +364,7 @@ namespace TalroDor.UI
 
         public void OnClickMoreGames()
         {
-            Screens[1].SetActive(true);
+            Screens[(int)ScreenType.MoreGames].SetActive(true);
             ButtonSelect(MoreGamesCloseButton);
             HideMainBanner();
             GoogleAnalyticsController.reportMoreGamesScreen();
@@ -373,7 +373,7 @@ namespace TalroDor.UI
 
         public void OnClickMoreGamesClose()
         {
-            Screens[1].SetActive(false);
+            Screens[(int)ScreenType.MoreGames].SetActive(false);
             ButtonSelect(StartButton);
             ShowMainBanner();
             GoogleAnalyticsController.reportMainMenuScreen();
@@ -381,8 +381,8 @@ namespace TalroDor.UI
 
         public void OnClickCodeEntry()
         {
-            Screens[8].SetActive(true);
-            Screens[2].SetActive(false);
+            Screens[(int)ScreenType.CodeEntry].SetActive(true);
+            Screens[(int)ScreenType.Settings].SetActive(false);
             ButtonSelect(CodeEntryButton);
             HideMainBanner();
             GoogleAnalyticsController.reportCodeEntryScreen();
@@ -391,7 +391,7 @@ namespace TalroDor.UI
 
         public void OnClickCodeEntryClose()
         {
-            Screens[8].SetActive(false);
+            Screens[(int)ScreenType.CodeEntry].SetActive(false);
             ButtonSelect(StartButton);
             ShowMainBanner();
             GoogleAnalyticsController.reportMainMenuScreen();
@@ -405,7 +405,7 @@ namespace TalroDor.UI
 
         public void OnClickSettings()
         {
-            Screens[2].SetActive(true);
+            Screens[(int)ScreenType.Settings].SetActive(true);
             ButtonSelect(SettingsCloseButton);
             HideMainBanner();
             GoogleAnalyticsController.reportSettingsScreen();
@@ -414,7 +414,7 @@ namespace TalroDor.UI
 
         public void OnClickSettingsClose()
         {
-            Screens[2].SetActive(false);
+            Screens[(int)ScreenType.Settings].SetActive(false);
             ButtonSelect(StartButton);
             ShowMainBanner();
             GoogleAnalyticsController.reportMainMenuScreen();
@@ -422,7 +422,7 @@ namespace TalroDor.UI
 
         public void OnClickResultsPlay()
         {
-            Screens[3].SetActive(false);
+            Screens[(int)ScreenType.Results].SetActive(false);
             if (GlobalVars.Instance.Lives > 0 || GlobalVars.Instance.gameUnlocked == 1)
             {
                 GlobalVars.Instance.SubtractLives();
@@ -440,13 +440,13 @@ namespace TalroDor.UI
             }
             else if (GlobalVars.Instance.SaleOn == 1)
             {
-                Screens[6].SetActive(true);
+                Screens[(int)ScreenType.Promo].SetActive(true);
                 ButtonSelect(PromoBuyButton);
                 GoogleAnalyticsController.reportPromoScreen();
             }
             else
             {
-                Screens[4].SetActive(true);
+                Screens[(int)ScreenType.Unlock].SetActive(true);
                 ButtonSelect(BuyButton);
 
                 bool availableAd = Advertising.IsInterstitialAdReady();
@@ -467,7 +467,7 @@ namespace TalroDor.UI
 
         public void OnClickResultsClose()
         {
-            Screens[3].SetActive(false);
+            Screens[(int)ScreenType.Results].SetActive(false);
             ButtonSelect(StartButton);
             ShowMainBanner();
             GoogleAnalyticsController.reportMainMenuScreen();
@@ -524,8 +524,8 @@ namespace TalroDor.UI
                 // hidden two lines up.
                 SetLastText(Util.GetLastScore());
                 ExtremeButton.gameObject.SetActive(true);
-                Screens[4].SetActive(false);
-                Screens[6].SetActive(false);
+                Screens[(int)ScreenType.Unlock].SetActive(false);
+                Screens[(int)ScreenType.Promo].SetActive(false);
 
                 ButtonSelect(StartButton);
                 Advertising.RemoveAds();
@@ -545,8 +545,8 @@ namespace TalroDor.UI
                 GlobalVars.Instance.adsUnlocked = 1;
                 GlobalVars.Instance.SaveData();
                 ShowMainBanner();
-                Screens[4].SetActive(false);
-                Screens[6].SetActive(false);
+                Screens[(int)ScreenType.Unlock].SetActive(false);
+                Screens[(int)ScreenType.Promo].SetActive(false);
 
                 ButtonSelect(StartButton);
                 Advertising.RemoveAds();
@@ -556,9 +556,9 @@ namespace TalroDor.UI
 
         public void OnClickUnlockClose()
         {
-            Screens[4].SetActive(false);
-            Screens[6].SetActive(false);
-            Screens[5].SetActive(true);
+            Screens[(int)ScreenType.Unlock].SetActive(false);
+            Screens[(int)ScreenType.Promo].SetActive(false);
+            Screens[(int)ScreenType.Thanks].SetActive(true);
             ButtonSelect(ThanksBannerButton);
             GoogleAnalyticsController.reportThanksForPlayingScreen();
             GoogleAnalyticsController.reportBuyExitButtonEvent();
@@ -566,9 +566,9 @@ namespace TalroDor.UI
 
         public void OnClickUnlockXClose()
         {
-            Screens[4].SetActive(false);
-            Screens[6].SetActive(false);
-            Screens[5].SetActive(true);
+            Screens[(int)ScreenType.Unlock].SetActive(false);
+            Screens[(int)ScreenType.Promo].SetActive(false);
+            Screens[(int)ScreenType.Thanks].SetActive(true);
             ButtonSelect(ThanksBannerButton);
             GoogleAnalyticsController.reportThanksForPlayingScreen();
             GoogleAnalyticsController.reportBuyExitXButtonEvent();
@@ -576,7 +576,7 @@ namespace TalroDor.UI
 
         public void OnClickThanksClose()
         {
-            Screens[5].SetActive(false);
+            Screens[(int)ScreenType.Thanks].SetActive(false);
             ButtonSelect(StartButton);
             BannerController.Instance.rotateAd();
             ShowMainBanner();
@@ -585,7 +585,7 @@ namespace TalroDor.UI
 
         public void OnClickFreeLivesClose()
         {
-            Screens[7].SetActive(false);
+            Screens[(int)ScreenType.FreeLives].SetActive(false);
             ButtonSelect(StartButton);
             ShowMainBanner();
             GoogleAnalyticsController.reportMainMenuScreen();
@@ -714,16 +714,14 @@ namespace TalroDor.UI
         #endregion
 
         /// <summary>
-        /// Indexed by the ScreenType order: 0 help, 1 more games, 2 settings, 3 results, 4 unlock,
-        /// 5 thanks, 6 promo, 7 free lives, 8 code entry, 9 extreme unlock, 10 extreme promo. The
-        /// list needs at least 11 entries, and reordering it changes which panel every handler
-        /// opens.
+        /// Indexed by ScreenType. The list needs one entry per ScreenType, and reordering it
+        /// changes which panel every handler opens.
         /// </summary>
         public List<GameObject> Screens;
 
         /// <summary>
-        /// Documents the Screens index each panel uses; the handlers pass plain integers, so this
-        /// enum and the list order have to be kept in step by hand.
+        /// The Screens index of each panel, so this enum and the list order have to be kept in
+        /// step by hand.
         /// </summary>
         public enum ScreenType
         {
