@@ -79,7 +79,7 @@ public class GoogleAnalyticsController: MonoBehaviour
 			// Dimension 2 is milliseconds since the Unix epoch in UTC as a double string, which
 			// can carry a fractional part. Value is always 1 from reportEvent.
 			var builder = new EventHitBuilder().SetEventCategory(report.Category).SetEventAction(report.Action).SetEventLabel(report.Label)
-						  .SetEventValue((long)report.Value).SetCustomDimension(1, GetGUIDOrDebug()).SetCustomDimension(2, DateTime.UtcNow.Subtract(new DateTime(1970, 1, 1)).TotalMilliseconds.ToString());
+						  .SetEventValue(report.Value).SetCustomDimension(1, GetGUIDOrDebug()).SetCustomDimension(2, DateTime.UtcNow.Subtract(new DateTime(1970, 1, 1)).TotalMilliseconds.ToString());
 			if(GlobalVars.Instance.FIRETV)
 			{
 				builder.SetCustomDimension(3, "FireTV");
@@ -141,33 +141,33 @@ public class GoogleAnalyticsController: MonoBehaviour
 	}
 
 	/// <summary>
-	/// Parameters map to category, action and label in that order. Value is fixed at 1.
+	/// Value is fixed at 1.
 	/// </summary>
-	public static void reportEvent(string one, string two, string three)
+	public static void reportEvent(string category, string action, string label)
 	{
-		var newEventAd = new GoogleReport();
-		newEventAd.Category = one;
-		newEventAd.Action = two;
-		newEventAd.Label = three;
-		newEventAd.Value = 1;
-		GoogleReports.Enqueue(newEventAd);
+		var report = new GoogleReport();
+		report.Category = category;
+		report.Action = action;
+		report.Label = label;
+		report.Value = 1;
+		GoogleReports.Enqueue(report);
 	}
-	public static void reportScreen(string one)
+	public static void reportScreen(string screenName)
 	{
-		var newEventAd = new GoogleReport();
-		newEventAd.Category = one;
-		GoogleScreens.Enqueue(newEventAd);
+		var report = new GoogleReport();
+		report.Category = screenName;
+		GoogleScreens.Enqueue(report);
 	}
-	public static void reportTransaction(string one, string two, string three)
+	public static void reportTransaction(string transactionID, string affiliation, string price)
 	{
-		var newEventAd = new GoogleReport();
+		var report = new GoogleReport();
 		// Strips every "$" so "$2.99" becomes "2.99" before it is parsed as revenue in Update.
-		string revenue = three.Replace ("$", string.Empty);
-		newEventAd.Category = one;
-		newEventAd.Action = two;
-		newEventAd.Label = revenue;
-		newEventAd.Value = 1;
-		GoogleTransactions.Enqueue(newEventAd);
+		string revenue = price.Replace ("$", string.Empty);
+		report.Category = transactionID;
+		report.Action = affiliation;
+		report.Label = revenue;
+		report.Value = 1;
+		GoogleTransactions.Enqueue(report);
 	}
 
 	public static void reportMainMenuScreen()
