@@ -80,8 +80,7 @@ public class BannerController : MonoBehaviour {
     }
 
     public string OpenURL(int ad) {
-        string ourURL = string.Empty;
-        ourURL = GlobalVars.Instance.BannerList[ad].bannerURL;
+        string ourURL = GlobalVars.Instance.BannerList[ad].bannerURL;
         Application.OpenURL(ourURL);
         return ourURL;
     }

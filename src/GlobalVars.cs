@@ -405,10 +405,8 @@ public class GlobalVars : MonoBehaviour
 		PlayerPrefs.SetInt("snowflakes", TotalCoins);
 		PlayerPrefs.SetInt("LivesVersion", LivesVersion);
 		
-		int s = soundsOn == true ? 1:0;
-		int m = musicOn == true ? 1:0;
-		PlayerPrefs.SetInt("soundsOn", s);
-		PlayerPrefs.SetInt("musicOn", m);
+		PlayerPrefs.SetInt("soundsOn", soundsOn ? 1:0);
+		PlayerPrefs.SetInt("musicOn", musicOn ? 1:0);
 		// LastDay and FreeLivesClaimed are not written here; LoadData reads them from keys set
 		// elsewhere.
 		PlayerPrefs.SetInt("gameUnlocked", gameUnlocked);
@@ -538,8 +536,7 @@ public class GlobalVars : MonoBehaviour
 		string BannerType = ".png";
 		public IEnumerator GetBannerImageFromServerAndSave(int index) 
 		{
-			WWW www = null;
-	        www = new WWW(ImageURL);
+			WWW www = new WWW(ImageURL);
 	        yield return www;
 			
 			// On a failed request BannerImage keeps its previous value, which is null if no image

@@ -56,9 +56,7 @@ namespace TalroDor.UI
         {
             get
             {
-                string urlStore = string.Empty;
-
-                urlStore = url_android;
+                string urlStore = url_android;
 
                 if (isAmazon)
                 {
@@ -262,11 +260,7 @@ namespace TalroDor.UI
         {
             if (GlobalVars.Instance.ExtremeMode)
             {
-                Color c;
-
-                c = Color.black;
-
-                cam.backgroundColor = c;
+                cam.backgroundColor = Color.black;
             }
         }
 
@@ -818,7 +812,7 @@ namespace TalroDor.UI
         private void Awake()
         {
             System.GC.Collect();
-            Time.fixedDeltaTime = 0.016666668f;
+            Time.fixedDeltaTime = 1f / 60f;
             Time.maximumDeltaTime = 3 * Time.fixedDeltaTime;
             // Layout components are turned off before anything animates so they do not pull the
             // tweened elements back to their layout positions.
